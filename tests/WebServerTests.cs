@@ -40,7 +40,7 @@ namespace Tests
             string root = NewFolder();
             File.WriteAllText(Path.Combine(root, "a.txt"), "hello");
             int port = FreePort();
-            Process first = StartProgram(port, root), second = null;
+            Process first = StartProgram(port.ToString(), root), second = null, third = null;
             try
             {
                 Assert.Equal("起動しました", first.StandardOutput.ReadLine());
@@ -48,19 +48,24 @@ namespace Tests
                 Assert.Equal("ドキュメントルート:" + root, first.StandardOutput.ReadLine());
                 Assert.Equal("hello", Get(port, "/a.txt").Body);
 
-                second = StartProgram(port, root);
+                second = StartProgram(port.ToString(), root);
                 Assert.Equal("error:", second.StandardOutput.ReadLine());
                 second.StandardOutput.ReadLine();
                 Assert.Equal("起動できませんでした", second.StandardOutput.ReadLine());
+
+                third = StartProgram("abc", root);
+                Assert.Equal("起動しました", third.StandardOutput.ReadLine());
+                Assert.Equal("アドレス:http://*:8080/", third.StandardOutput.ReadLine());
             }
             finally
             {
                 first.Kill();
                 second?.Kill();
+                third?.Kill();
             }
         }
 
-        private static Process StartProgram(int port, string root)
+        private static Process StartProgram(string port, string root)
         {
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RdrWebServerC.exe");
             var info = new ProcessStartInfo("mono", "\"" + exe + "\" -port " + port + " -droot \"" + root + "\"");

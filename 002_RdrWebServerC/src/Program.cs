@@ -20,7 +20,11 @@ namespace RdrWebServerC
                 }
                 else if (IsOption(args[i], "port") && (i + 1 < args.Length))
                 {
-                    int.TryParse(args[++i], out port);
+                    // A value that is not a number leaves the port as it was.
+                    if (int.TryParse(args[++i], out int value))
+                    {
+                        port = value;
+                    }
                 }
             }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
-using Produire;
 using Produire.Configuration;
 using Produire.RuntimeModel;
 
@@ -28,22 +27,22 @@ namespace Produire
         /// </summary>
         public DateTime Expires;
         /// <summary>
-        /// クッキー
+        /// 値 (項目名ごと)
         /// </summary>
         public Dictionary<string,object> Data = new Dictionary<string,object>();
 
         /// <summary>
         /// 値をセットする
         /// </summary>
-        /// <param name="クッキー名">クッキー名</param>
+        /// <param name="項目名">項目名</param>
         /// <param name="値">値</param>
-        internal void SetValue(string クッキー名, object 値)
+        internal void SetValue(string 項目名, object 値)
         {
             // Primitives, strings and null are stored as they are, so GetValue can return them
             // without any conversion.
             if (値 is ValueType || 値 is string || 値 == null)
             {
-                this.Data[クッキー名] =値;
+                this.Data[項目名] = 値;
                 return;
             }
             else if (値 is ISerializable)
@@ -52,21 +51,18 @@ namespace Produire
                 {
                     BinaryFormatter bformat = new BinaryFormatter();
                     bformat.Serialize(ms, 値);
-                    byte[] data = ms.ToArray();
-                    this.Data[クッキー名] = data;
+                    this.Data[項目名] = ms.ToArray();
                 }
             }
-            else if (値 is Produire.RuntimeModel.PObjectConstruct)
+            else if (値 is PObjectConstruct oc)
             {
-                var oc = 値 as Produire.RuntimeModel.PObjectConstruct;
                 using (MemoryStream ms = new MemoryStream())
                 {
                     BinaryFormatter bformat = new BinaryFormatter();
                     // A script object is wrapped in RdrSerializeObject so that GetValue can
                     // rebuild it against the engine it is given.
                     bformat.Serialize(ms, new RdrSerializeObject(oc));
-                    byte[] data = ms.ToArray();
-                    this.Data[クッキー名] = data;
+                    this.Data[項目名] = ms.ToArray();
                 }
             }
             else
@@ -97,13 +93,12 @@ namespace Produire
                 using (MemoryStream ms = new MemoryStream(val as byte[]))
                 {
                     BinaryFormatter bformat = new BinaryFormatter();
-                    obj =  bformat.Deserialize(ms);
+                    obj = bformat.Deserialize(ms);
                 }
                 // Only wrapped script objects need the engine; other deserialized objects are
                 // returned as they are.
-                if (obj is Produire.RuntimeModel.RdrSerializeObject)
+                if (obj is RdrSerializeObject so)
                 {
-                    var so=obj as Produire.RuntimeModel.RdrSerializeObject;
                     obj = so.Create(engine);
                 }
                 return obj;
